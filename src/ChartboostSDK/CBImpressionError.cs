@@ -1,0 +1,10 @@
+using System;using System.Runtime.InteropServices;using UnityEngine;
+namespace ChartboostSDK{public
+enum CBImpressionError{Internal,InternetUnavailable,TooManyConnections,
+WrongOrientation,FirstSessionInterstitialsDisabled,NetworkFailure,NoAdFound,
+ImpressionAlreadyVisible=8,NoHostActivity,UserCancellation,InvalidLocation,
+VideoUnAvailable,VideoIdMissing,ErrorPlayingVideo,InvalidResponse,
+AssetsDownloadFailure,ErrorCreatingView,ErrorDisplayingView}public enum
+CBStatusBarBehavior{Ignore,RespectButtons,Respect}public enum CBLevelType{
+HIGHEST_LEVEL_REACHED=1,CURRENT_AREA,CHARACTER_LEVEL,OTHER_SEQUENTIAL,
+OTHER_NONSEQUENTIAL}}
