@@ -96,12 +96,14 @@ public class Menu : MonoBehaviour
 		{
 			StartCoroutine(Intro());
 			StartCoroutine(OnActivateInterface(3.16f));
+			StartCoroutine(LaunchChooseText(3.16f));
 			bFirstTime = false;
 		}
 		else
 		{
 			ShortIntro();
 			StartCoroutine(OnActivateInterface(0.75f));
+			StartCoroutine(LaunchChooseText(0.75f));
 		}		
 
 		NetworkManager.instance.OpenSocket();

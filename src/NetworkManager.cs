@@ -46,7 +46,7 @@ public class NetworkManager : MonoBehaviour
 	{
     	bConnected = true;
 		hClientSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-    	hClientSocket.Connect(new IPEndPoint(IPAddress.Parse("203.0.113.10"), 34333));
+    	hClientSocket.Connect(new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("DVF_SERVER") ?? "203.0.113.10"), 34333));
     	hClientSocket.BeginReceive(hRecieveBuffer, 0, hRecieveBuffer.Length, SocketFlags.None, new AsyncCallback(ReceiveUDPCallback), null);
 	}
 	
