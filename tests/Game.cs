@@ -105,6 +105,29 @@ public class Game : IDisposable
 		GameObject.Find(sObject).SendMessage(sMethod, value ?? System.Reflection.Missing.Value);
 	}
 
+	// the last message of a kind that a second client received
+	public static string Last(System.Net.Sockets.UdpClient hClient, string sPrefix)
+	{
+		string sLast = null;
+		System.Net.IPEndPoint hFrom = null;
+		while (hClient.Available > 0)
+		{
+			string sMessage = System.Text.Encoding.ASCII.GetString(hClient.Receive(ref hFrom));
+			sLast = sMessage.StartsWith(sPrefix) ? sMessage : sLast;
+		}
+		return sLast;
+	}
+
+	// from the menu into a level on the given side, once its first turn arrived
+	public void EnterLevel(string sButton = "OnDemocracyButtonPressed")
+	{
+		Assert.True(RunUntil(() => Application.loadedLevelName == "Menu", 2.0f));
+		Run(3.5f);
+		Tap("Menu", sButton);
+		Assert.True(WaitFor("Authenticated!"));
+		Assert.True(RunUntil(() => Text("TurnText") != "-", 5.0f));
+	}
+
 	public void Dispose()
 	{
 		Engine.OnLog -= Log;

@@ -10,12 +10,18 @@ public class StartTests
 	// a second client on the server, to fill the counts and the rankings
 	public static UdpClient Join(int iTeam, string sName, int iScore)
 	{
+		string sId;
+		return Join(iTeam, sName, iScore, out sId);
+	}
+
+	public static UdpClient Join(int iTeam, string sName, int iScore, out string sId)
+	{
 		UdpClient hClient = new UdpClient();
 		hClient.Client.ReceiveTimeout = 3000;
 		hClient.Connect("127.0.0.1", 34333);
 		IPEndPoint hFrom = null;
 		hClient.Send(Encoding.ASCII.GetBytes("1;0"), 3);
-		string sId = Encoding.ASCII.GetString(hClient.Receive(ref hFrom)).Split(';')[1];
+		sId = Encoding.ASCII.GetString(hClient.Receive(ref hFrom)).Split(';')[1];
 		string sSha = System.Convert.ToHexString(SHA1.HashData(Encoding.ASCII.GetBytes("SALT_PREFIX_PLACEHOLDER" + sId + "SALT_SUFFIX_PLACEHOLDER"))).ToLower();
 		byte[] data = Encoding.ASCII.GetBytes("2;" + sId + ";" + sSha + ";" + iTeam + ";" + sName + ";3;0");
 		hClient.Send(data, data.Length);
