@@ -82,4 +82,87 @@ public class GameplayTests
 			}
 		}
 	}
+
+	[Fact]
+	public void PointsGoToTheSideOtherThanTheOneHit()
+	{
+		using (Game g = new Game())
+		{
+			g.EnterLevel("OnFreedomyButtonPressed");
+			GameplayManager.instance.OnAddScore(2, 5, Vector3.zero);
+			Assert.Equal("5", Game.Text("Team1ScoreText"));
+			Assert.Equal(120, GameplayManager.iPlayerExperience);
+			GameplayManager.instance.OnAddScore(1, 10, Vector3.zero);
+			Assert.Equal("10", Game.Text("Team2ScoreText"));
+			Assert.Equal(130, GameplayManager.iPlayerExperience);
+		}
+	}
+
+	[Fact]
+	public void ChatReachesTheTickerAndARenameTheRankings()
+	{
+		using (Game g = new Game())
+		{
+			g.EnterLevel();
+			Game.Tap("GameplayManager", "OnChatButtonPressed", "hello team");
+			Transform hChat = GameObject.Find("ChatManager").transform;
+			Assert.True(g.RunUntil(() => System.Linq.Enumerable.Any(System.Linq.Enumerable.Cast<Transform>(hChat), t => t.GetComponent<UnityEngine.UI.Text>() != null && t.GetComponent<UnityEngine.UI.Text>().text.Contains("Guest</color>:  hello team")), 3.0f));
+			Game.Tap("GameplayManager", "OnChangeName", "Rambo");
+			Game.Tap("GameplayManager", "OnVoteButtonPressed", "6");
+			using (UdpClient hAnn = StartTests.Join(2, "Ann", 1))
+			{
+				string sRankings = null;
+				Assert.True(g.RunUntil(() => { Send(hAnn, "11"); return (sRankings = Game.Last(hAnn, "11;") ?? sRankings) != null && sRankings.Contains("Rambo,0"); }, 3.0f), sRankings);
+			}
+			Assert.Equal("Rambo", PlayerPrefs.GetString("player_name"));
+		}
+	}
+
+	[Fact]
+	public void AWonRoundEndsWithItsSoundAchievementsAnAdAndTheNextLevel()
+	{
+		using (Game g = new Game(iTurns: 10))
+		{
+			g.EnterLevel();
+			Assert.True(g.RunUntil(() => Game.Text("TurnsLeftText").StartsWith("5 "), 20.0f));
+			int iLevel = Application.loadedLevel;
+			Game.Tap("GameplayManager", "OnVoteButtonPressed", "4");
+			Assert.True(g.WaitFor("Sound: democracy_win"));
+			Assert.True(g.Logged("Chartboost interstitial shown"));
+			Assert.Equal(1, PlayerPrefs.GetInt("AVM.RoundsWonCount"));
+			Assert.Equal(1, PlayerPrefs.GetInt("AVM.FinishedFirstCount"));
+			Assert.Equal(0, PlayerPrefs.GetInt("AVM.PacifistCount"));
+			Assert.True(g.RunUntil(() => Application.loadedLevel == iLevel + 1, 5.0f));
+			Assert.True(g.RunUntil(() => g.log.FindAll(s => s == "Authenticated!").Count == 2, 5.0f));
+		}
+	}
+
+	[Fact]
+	public void APacifistRoundWithoutWinnerCountsOnlyThePacifist()
+	{
+		using (Game g = new Game(iTurns: 10))
+		{
+			g.EnterLevel();
+			Assert.True(g.RunUntil(() => Game.Text("TurnsLeftText").StartsWith("5 "), 20.0f));
+			string sLevel = Application.loadedLevelName;
+			Game.Tap("GameplayManager", "OnVoteButtonPressed", "2");
+			Assert.True(g.RunUntil(() => Application.loadedLevelName != sLevel, 10.0f));
+			Assert.Equal(1, PlayerPrefs.GetInt("AVM.PacifistCount"));
+			Assert.Equal(0, PlayerPrefs.GetInt("AVM.RoundsWonCount"));
+			Assert.False(g.Logged("_win"));
+		}
+	}
+
+	[Fact]
+	public void ALostServerSendsThePlayerBackToTheMenu()
+	{
+		using (Game g = new Game())
+		{
+			g.EnterLevel();
+			g.StopServer();
+			Assert.True(g.RunUntil(() => Game.Text("MainText") == "Connection to the game server lost!", 20.0f));
+			Game.Tap("PopAlert(Clone)", "ButtonPressed");
+			Assert.True(g.RunUntil(() => Application.loadedLevelName == "Menu", 2.0f));
+		}
+	}
 }
