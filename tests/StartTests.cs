@@ -79,6 +79,10 @@ public class StartTests
 				Assert.True(g.RunUntil(() => Game.Text("DemocracyPlayersText") == "1 player", 5.0f));
 				Assert.Equal("0 players", Game.Text("FreedomPlayersText"));
 				Assert.Equal("1 players online", Game.Text("OnlineText"));
+				Assert.Equal("Level 1", Game.Text("LevelText"));
+				Assert.Equal("Guest", Game.Text("PlayerNameText"));
+				Assert.Equal("Rank 1", Game.Text("PlayerRankText"));
+				Assert.Equal("120 EXP", Game.Text("PlayerExpText"));
 				Assert.True(g.RunUntil(() => Game.Text("GlobalRankingsText").Contains("1. Bob 40"), 2.0f));
 				g.Run(0.5f);
 				Engine.ApplicationPause(true);
