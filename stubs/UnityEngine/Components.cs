@@ -7,7 +7,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60.0f;
-		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000.0f;
 
 		public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
@@ -145,8 +144,6 @@ namespace UnityEngine
 
 		public void SetColor(string propertyName, Color value) { values[propertyName] = value; }
 		public void SetFloat(string propertyName, float value) { values[propertyName] = value; }
-		public Color GetColor(string propertyName) { return values.ContainsKey(propertyName) ? (Color)values[propertyName] : color; }
-		public float GetFloat(string propertyName) { return values.ContainsKey(propertyName) ? (float)values[propertyName] : 0.0f; }
 	}
 
 	public class Renderer : Component
@@ -184,7 +181,6 @@ namespace UnityEngine
 		public bool isPlaying;
 
 		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
 	}
 
 	public class AudioClip : Object

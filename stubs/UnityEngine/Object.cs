@@ -97,10 +97,6 @@ namespace UnityEngine
 		private bool bActive = true;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name) : this(name, false)
 		{
 			Engine.roots.Add(this);
@@ -256,7 +252,6 @@ namespace UnityEngine
 		{
 		}
 
-		public Component GetComponent(Type type) { return hGameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return hGameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return hGameObject.GetComponentInChildren<T>(); }
 		public bool CompareTag(string t) { return hGameObject.CompareTag(t); }
@@ -325,11 +320,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName)
 		{
 			Engine.StopCoroutines(this, methodName);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this, null);
 		}
 
 		public static void print(object message)
@@ -408,7 +398,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 forward
 		{

@@ -13,8 +13,6 @@ namespace UnityEngine.UI
 	{
 		public Color color = Color.white;
 
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
-
 		public virtual bool Raycast(Vector2 sp, Camera eventCamera)
 		{
 			return enabled;
