@@ -22,7 +22,7 @@ namespace DemocracyVsFreedom.Server
 			public IPEndPoint hEndPoint;
 		}
 
-		public float fDropSeconds = 120.0f;
+		private const float fDropSeconds = 120.0f;
 		private int iPort, iVersion, iTurnsPerRound, iSeconds;
 		private float fTurnSeconds;
 		private int iLevel = 1, iRound = 1, iTurn, iTurnsLeft, iGames, iNextId = 1, iJoinCount;
