@@ -509,7 +509,6 @@ public class Menu : MonoBehaviour
 	public void OnReceiveSocialBonusExp(int type)
 	{
 		int player_exp = GameplayManager.iPlayerExperience;
-		int rank = (int)Mathf.Clamp(Mathf.Floor(Mathf.Sqrt((float)(player_exp / 120))), 1.0f, 50.0f);
 		
 		if ((type == 0)&&(PlayerPrefs.GetInt("posted_to_facebook", 0) == 0))
 		{
@@ -529,6 +528,7 @@ public class Menu : MonoBehaviour
 		}
 
 		player_exp = Mathf.Clamp(player_exp, 120, 300000);
+		int rank = (int)Mathf.Clamp(Mathf.Floor(Mathf.Sqrt((float)(player_exp / 120))), 1.0f, 50.0f);
 		PlayerPrefs.SetInt("player_experience", player_exp);
 
 		Preloader.AcceptManager();

@@ -53,6 +53,7 @@ public class MenuTests
 			Game.Tap("Menu", "OnFacebookButtonPressed");
 			Assert.Equal("Thanks! You've received 500 <color=#96f363>EXP</color>!", Game.Text("MainText"));
 			Assert.Equal(620, GameplayManager.iPlayerExperience);
+			Assert.True(g.RunUntil(() => Game.Text("PlayerExpText") == "620 EXP" && Game.Text("PlayerRankText") == "Rank 2", 1.0f));
 			Game.Tap("PopAlert(Clone)", "ButtonPressed");
 			g.Run(1.0f);
 			Game.Tap("Menu", "OnFacebookButtonPressed");
@@ -61,7 +62,7 @@ public class MenuTests
 			Game.Tap("Menu", "OnTwitterButtonPressed");
 			Assert.True(g.RunUntil(() => GameplayManager.iPlayerExperience == 1120, 2.0f));
 			Assert.NotNull(GameObject.Find("PopAlert(Clone)"));
-			Assert.True(g.RunUntil(() => Game.Text("PlayerExpText") == "1120 EXP", 1.0f));
+			Assert.True(g.RunUntil(() => Game.Text("PlayerExpText") == "1120 EXP" && Game.Text("PlayerRankText") == "Rank 3", 1.0f));
 		}
 		using (Game g = new Game(false, sPrefs: sPrefs))
 		{
