@@ -79,7 +79,12 @@ public class GameplayManager : MonoBehaviour
 
 	public int GetPlayerRank()
 	{
-		return (int)Mathf.Clamp(Mathf.Floor(Mathf.Sqrt((float)(iPlayerExperience / 120))), 1.0f, 50.0f);
+		return GetRank(iPlayerExperience);
+	}
+
+	public static int GetRank(int iExperience)
+	{
+		return (int)Mathf.Clamp(Mathf.Floor(Mathf.Sqrt((float)(iExperience / 120))), 1.0f, 50.0f);
 	}
 
 	// Bar and tanks start before us or after us, so wait a frame for them

@@ -10,12 +10,7 @@ public class MenuInterface : MonoBehaviour
 	{
 		hMenuPanel = transform.Find("MenuPanel").gameObject;
 
-		OnRefreshPlayerData(GetRank(GameplayManager.iPlayerExperience));
-	}
-
-	private int GetRank(int exp)
-	{
-		return (int)Mathf.Clamp(Mathf.Floor(Mathf.Sqrt((float)(exp / 120))), 1.0f, 50.0f);
+		OnRefreshPlayerData(GameplayManager.GetRank(GameplayManager.iPlayerExperience));
 	}
 
 	private void SetText(string sPath, string sText)
@@ -92,7 +87,7 @@ public class MenuInterface : MonoBehaviour
 		Preloader.AcceptManager();
 
 		GameplayManager.iPlayerExperience = player_exp;
-		OnRefreshPlayerData(GetRank(player_exp));
+		OnRefreshPlayerData(GameplayManager.GetRank(player_exp));
 
 		AlertManager.instance.PopAlert("Thanks! You've received " + iAmount + " <color=#96f363>EXP</color>!", 0);
 	}
