@@ -31,12 +31,12 @@ public class AlertManager : MonoBehaviour {
         if (GameplayManager.instance != null)
             parent = "AlertGroup";
         
-        Transform objectParent = GameObject.Find(parent).transform;
+        GameObject objectParent = GameObject.Find(parent);
 
         if (objectParent != null)
         {
             GameObject popAlert = (GameObject)Instantiate(Resources.Load("PopAlert", typeof(GameObject)));
-            popAlert.transform.SetParent(objectParent, false);
+            popAlert.transform.SetParent(objectParent.transform, false);
             popAlert.GetComponent<PopAlert>().OnLaunch(mainText, type, receiverTag, receiverEvent);
         }
     }

@@ -62,7 +62,7 @@ public class ChatManager : MonoBehaviour {
     if( sReceivedChats.Count > 0 ) {
       string sMsg = sReceivedChats[ 0 ];
       sReceivedChats.RemoveAt( 0 );
-      string[] split = ( sMsg ?? string.Empty ).Split( new char[] { ':' } );
+      string[] split = ( sMsg ?? string.Empty ).Split( new char[] { ':' }, 3 );
       int iRankValue;
       if( split.Length >= 3 && int.TryParse( split[ 0 ], out iRankValue ) ) {
         OnChat( iRankValue, split[ 1 ], split[ 2 ] );

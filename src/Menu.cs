@@ -313,8 +313,8 @@ public class Menu : MonoBehaviour
 		FreedomGroup.transform.localPosition = new Vector3(800.0f, -120.0f, 0.0f);
 		DemocracyGroup.transform.localPosition = new Vector3(-800.0f, 120.0f, 0.0f);
 		
-		FreedomGroup.transform.localScale *= scale_ratio;
-		DemocracyGroup.transform.localScale *= scale_ratio;
+		FreedomGroup.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f) * scale_ratio;
+		DemocracyGroup.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f) * scale_ratio;
 
 		Vector3 OpenMenuGroupPosition = OpenMenuTarget.transform.localPosition;
 		Vector3 OpenMenuGroupOffscreenPosition = OpenMenuGroupPosition;

@@ -130,7 +130,8 @@ public class NetworkManager : MonoBehaviour
 		    	byte[] data = Encoding.ASCII.GetBytes(text);
 		    	SocketAsyncEventArgs asyn = new SocketAsyncEventArgs();
 		    	asyn.SetBuffer(data, 0, data.Length);
-		        hClientSocket.SendAsync (asyn);
+		    	asyn.Completed += (sender, e) => e.Dispose();
+		        if (!hClientSocket.SendAsync (asyn)) { asyn.Dispose(); }
 			}
 		}
 	}
@@ -150,9 +151,10 @@ public class NetworkManager : MonoBehaviour
 	{
 		lock(this)
 		{
-	    	for (int i = 0; i < sReceivedStrings.Count; i++)
+	    	while (sReceivedStrings.Count > 0)
 			{
-				string[] sReceivedSplit = sReceivedStrings[i].Split(';');
+				string[] sReceivedSplit = sReceivedStrings[0].Split(';');
+				sReceivedStrings.RemoveAt(0);
 				int iType = int.Parse(sReceivedSplit[0]);
 				
 				// we're on the login page, receiving the level to load

@@ -30,7 +30,7 @@ public class SoundManager : MonoBehaviour
 
 		ambientVolume = PlayerPrefs.GetFloat("Settings.AmbientVolume", 0.7f);
 		effectsVolume = PlayerPrefs.GetFloat("Settings.EffectsVolume", 1.0f);
-		hudVolume 	  = PlayerPrefs.GetFloat("Settings.EffectsVolume", 0.65f);
+		hudVolume 	  = PlayerPrefs.GetFloat("Settings.HudVolume", 0.65f);
 
 		// SETTING THE AUDIO SOURCES
 		SetAmbientAudioSource();

@@ -103,6 +103,14 @@ public class StartTests
 	{
 		using (Game g = new Game(false))
 		{
+			// in its place something answers the menu's request with a cut-short message, which is dropped
+			using (UdpClient hOther = new UdpClient(new IPEndPoint(IPAddress.Loopback, 34333)))
+			{
+				IPEndPoint hFrom = null;
+				Assert.True(g.RunUntil(() => hOther.Available > 0, 5.0f));
+				hOther.Receive(ref hFrom);
+				hOther.Send(Encoding.ASCII.GetBytes("10;2"), 4, hFrom);
+			}
 			Assert.True(g.RunUntil(() => Game.Text("MainText") == "Could not connect to the game server!", 25.0f));
 			g.StartServer();
 			Game.Tap("PopAlert(Clone)", "ButtonPressed");
