@@ -270,8 +270,6 @@ public class NetworkManager : MonoBehaviour
 					}
 				}
 			}
-			
-			sReceivedStrings.Clear();
 
 			if (bCheckingConnection)
 			{
