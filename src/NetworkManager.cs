@@ -223,7 +223,7 @@ public class NetworkManager : MonoBehaviour
 					if (sReceivedSplit[3].Length > 0)
 					{
 						string[] sBestVote = sReceivedSplit[3].Split(',');
-						GameplayManager.instance.OnBestVote(int.Parse(sBestVote[0]), (string) sBestVote[1], int.Parse(sBestVote[2]));
+						GameplayManager.instance.OnBestVote(int.Parse(sBestVote[0]), sBestVote[1], int.Parse(sBestVote[2]));
 					}
 				}
 				else if ((iAuthenticationLevel == 4) && (iType == 5))
@@ -339,9 +339,9 @@ public class NetworkManager : MonoBehaviour
 			string[] sEnvironmentSplit = sEnvironment.Split('/');
 			string[] sTeams = sEnvironmentSplit[0].Split(',');
 			string[] sScores = sEnvironmentSplit[1].Split(',');
-			int[] sFlags = Array.ConvertAll<char, int>(sEnvironmentSplit[2].ToCharArray(), c => (int) char.GetNumericValue(c));
+			int[] iFlags = Array.ConvertAll<char, int>(sEnvironmentSplit[2].ToCharArray(), c => (int) char.GetNumericValue(c));
 			string[] sLevel = sEnvironmentSplit[3].Split(',');
-			GameplayManager.instance.OnSetLevel(int.Parse(sTeams[0]), int.Parse(sTeams[1]), int.Parse(sTeams[2]), int.Parse(sTeams[3]), int.Parse(sScores[0]), int.Parse(sScores[1]), int.Parse(sScores[2]), int.Parse(sScores[3]), sFlags, int.Parse(sLevel[0]), int.Parse(sLevel[1]));
+			GameplayManager.instance.OnSetLevel(int.Parse(sTeams[0]), int.Parse(sTeams[1]), int.Parse(sTeams[2]), int.Parse(sTeams[3]), int.Parse(sScores[0]), int.Parse(sScores[1]), int.Parse(sScores[2]), int.Parse(sScores[3]), iFlags, int.Parse(sLevel[0]), int.Parse(sLevel[1]));
 		}
 	}
 	
@@ -349,8 +349,8 @@ public class NetworkManager : MonoBehaviour
 	{
 		if (iAuthenticationLevel == 4)
 		{
-			string iMessage = "3;" + sPlayerID + ";" + iTank + ";" + iTurn + ";" + iOrder + ";" + iPlayerRank + ";" + iPlayerScore;
-			SendData(iMessage);
+			string message = "3;" + sPlayerID + ";" + iTank + ";" + iTurn + ";" + iOrder + ";" + iPlayerRank + ";" + iPlayerScore;
+			SendData(message);
 		}
 	}
 	
