@@ -84,7 +84,7 @@ public class GameplayManager : MonoBehaviour
 
 	public static int GetRank(int iExperience)
 	{
-		return (int)Mathf.Clamp(Mathf.Floor(Mathf.Sqrt((float)(iExperience / 120))), 1.0f, 50.0f);
+		return (int)Mathf.Clamp(Mathf.Floor(Mathf.Sqrt(iExperience / 120)), 1.0f, 50.0f);
 	}
 
 	// Bar and tanks start before us or after us, so wait a frame for them

@@ -475,7 +475,7 @@ public class Menu : MonoBehaviour
 	private System.Collections.IEnumerator OnEnlightImage(Image targetImage)
 	{
 		float alpha = targetImage.color.a;
-		targetImage.color = new Color(1.0f, 1.0f, 1.0f, Mathf.Clamp01(1.0f * alpha * 5.0f));
+		targetImage.color = new Color(1.0f, 1.0f, 1.0f, Mathf.Clamp01(alpha * 5.0f));
 
 		yield return new WaitForSeconds(0.2f);
 		
@@ -528,7 +528,7 @@ public class Menu : MonoBehaviour
 		}
 
 		player_exp = Mathf.Clamp(player_exp, 120, 300000);
-		int rank = (int)Mathf.Clamp(Mathf.Floor(Mathf.Sqrt((float)(player_exp / 120))), 1.0f, 50.0f);
+		int rank = (int)Mathf.Clamp(Mathf.Floor(Mathf.Sqrt(player_exp / 120)), 1.0f, 50.0f);
 		PlayerPrefs.SetInt("player_experience", player_exp);
 
 		Preloader.AcceptManager();

@@ -19,7 +19,7 @@ public class SymbolAnimation : MonoBehaviour {
 	{
 		randomTimer += Time.deltaTime;
 
-		if (symbolType == 0f)
+		if (symbolType == 0)
 		{
 			if (randomTimer > 5f)
 			{
@@ -48,7 +48,7 @@ public class SymbolAnimation : MonoBehaviour {
 
 	void LateUpdate()
 	{
-		if (symbolType == 0f)
+		if (symbolType == 0)
 		{
 			if (this.transform.localPosition.x > -643f) 
 			{
