@@ -528,7 +528,7 @@ public class Menu : MonoBehaviour
 		}
 
 		player_exp = Mathf.Clamp(player_exp, 120, 300000);
-		int rank = (int)Mathf.Clamp(Mathf.Floor(Mathf.Sqrt(player_exp / 120)), 1.0f, 50.0f);
+		int rank = GameplayManager.GetRank(player_exp);
 		PlayerPrefs.SetInt("player_experience", player_exp);
 
 		Preloader.AcceptManager();
